@@ -6,7 +6,6 @@
 namespace Common
 {
     using System;
-    using Common.Utilities;
 
     /// <summary>
     /// Flags can be combined: IgnoreHeader | NotDeleteFile equals 3, and Default (0) sets neither.

@@ -367,6 +367,34 @@ namespace Common
         }
 
         /// <summary>
+        /// Get the NetBIOS name of the domain of the current machine
+        /// </summary>
+        public static string GetMyDomainName()
+        {
+            lock (static_GetMyDomainName_domainName_Init)
+            {
+                try
+                {
+                    if (InitStaticVariableHelper(static_GetMyDomainName_domainName_Init))
+                    {
+                        static_GetMyDomainName_domainName = null;
+                    }
+                }
+                finally
+                {
+                    static_GetMyDomainName_domainName_Init.State = 1;
+                }
+            }
+
+            if (string.IsNullOrEmpty(static_GetMyDomainName_domainName))
+            {
+                static_GetMyDomainName_domainName = GetMachineNetBiosDomain();
+            }
+
+            return static_GetMyDomainName_domainName;
+        }
+
+        /// <summary>
         /// Get the name of the computer that we are currently using
         /// </summary>
         public static string GetMyComputerName()

@@ -8,7 +8,7 @@ namespace Common.SettingsHandler
         [Settings(Section="Test",Key="DateValue")]
         public DateTime DateValue { get; set; }
 
-        [Settings(Section = "Test", Key = "DateValueWithDefault", DefaultValue = "#11/23/2015 5:06:01 PM#")]
+        [Settings(Section = "Test", Key = "DateValueWithDefault", DefaultValue = "11/23/2015 5:06:01 PM")]
         public DateTime DateValueWithDefault { get; set; }
 
         [Settings(Section = "Test", Key = "StringValue")]

@@ -1,0 +1,8 @@
+namespace Common.CommandLine
+{
+    public enum ParameterOccurance
+    {
+        Required,
+        Optional
+    }
+}
