@@ -12,6 +12,7 @@ namespace Common.Tests
 
         public void Dispose()
         {
+            CAXGlobal.IsBatchMode = false;
             CAXGlobal.Instance.LogFile.Close();
             _folder.Dispose();
         }
