@@ -370,7 +370,7 @@ public class Oracle : IDisposable
                 var result = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ORACLE\HOME" + lastHomeID)
                     .GetValue("ORACLE_HOME");
 
-                if (lastHome != null)
+                if (result != null)
                     return result.ToString();
             }
         }

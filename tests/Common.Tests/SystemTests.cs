@@ -117,6 +117,14 @@ namespace Common.Tests
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ORACLE\ALL_HOMES").SetValue("LAST_HOME", "2");
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ORACLE\HOME2").SetValue("ORACLE_HOME", WriteTnsNames(_folder.File("home64")));
             Assert.Equal(new object[] { "ORCL", "SALES.WORLD" }, Oracle.GetTnsNames().ToArray());
+
+            // A LAST_HOME whose key has no ORACLE_HOME falls back to the KEY_ORA... keys' TNS_ADMIN.
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\ORACLE");
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ORACLE\ALL_HOMES").SetValue("LAST_HOME", "3");
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ORACLE\HOME3").Close();
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ORACLE\KEY_OraClient12Home1")
+                .SetValue("TNS_ADMIN", Path.Combine(WriteTnsNames(_folder.File("admin")), "NETWORK", "ADMIN"));
+            Assert.Equal(new object[] { "ORCL", "SALES.WORLD" }, Oracle.GetTnsNames().ToArray());
         }
     }
 }
