@@ -10,9 +10,17 @@ namespace System.DirectoryServices.AccountManagement
         Domain = 1
     }
 
-    public class PrincipalContext
+    public class PrincipalContext : IDisposable
     {
         public PrincipalContext(ContextType contextType)
+        {
+        }
+
+        public PrincipalContext(ContextType contextType, string name)
+        {
+        }
+
+        public void Dispose()
         {
         }
 

@@ -26,7 +26,7 @@ namespace Common
 
         public static string Encrypt(string valueToEncrypt, string key)
         {
-            return Convert.ToBase64String(Encrypt(Encoding.ASCII.GetBytes(valueToEncrypt), key));
+            return Convert.ToBase64String(Encrypt(Encoding.UTF8.GetBytes(valueToEncrypt), key));
         }
 
         public static byte[] Encrypt(byte[] bufferToEncrypt, string key)
@@ -45,7 +45,7 @@ namespace Common
         public static string Decrypt(string encryptedValue, string key)
         {
             byte[] buffer = Decrypt(Convert.FromBase64String(encryptedValue), key);
-            return Encoding.ASCII.GetString(buffer);
+            return Encoding.UTF8.GetString(buffer);
         }
 
         public static byte[] Decrypt(byte[] encryptedBuffer, string key)

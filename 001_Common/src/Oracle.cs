@@ -67,11 +67,6 @@ public class Oracle : IDisposable
                 _connection = new OleDbConnection(connection);
                 _connection.Open();
             }
-
-            // Assigned only after the OraOLEDB connection has opened.
-            _server = tns;
-            _user = user;
-            _password = password;
         }
         catch (Exception ex)
         {
@@ -95,6 +90,11 @@ public class Oracle : IDisposable
                 _connection = new OleDbConnection(connection);
                 _connection.Open();
             }
+
+        // Assigned only after a connection, through either provider, has opened.
+        _server = tns;
+        _user = user;
+        _password = password;
     }
 
     /// <summary>
@@ -339,7 +339,7 @@ public class Oracle : IDisposable
         // Versão 32 bits rodando no windows 32
         // HKEY_LOCAL_MACHINE\SOFTWARE\ORACLE
         // VOBHOME2.0		REG_SZ C:\oracle\product\ebs_clme
-        var oracleKey = rk.OpenSubKey(@"SOFTWARE\ORACLE");
+        using var oracleKey = rk.OpenSubKey(@"SOFTWARE\ORACLE");
         if (oracleKey != null)
         {
             // The VOBHOME2.0 value under SOFTWARE\ORACLE is checked first, and if it is present
@@ -351,7 +351,7 @@ public class Oracle : IDisposable
         // Versão 64 bits rodando no windows 64
         // HKEY_LOCAL_MACHINE\SOFTWARE\ORACLE\ALL_HOMES										
         // LAST_HOME		REG_SZ  2
-        var allHomesKey = rk.OpenSubKey(@"SOFTWARE\ORACLE\ALL_HOMES");
+        using var allHomesKey = rk.OpenSubKey(@"SOFTWARE\ORACLE\ALL_HOMES");
         if (allHomesKey != null)
         {
             var lastHomeID = string.Empty;
@@ -367,8 +367,8 @@ public class Oracle : IDisposable
                 // IF LAST_HOME != NULL
                 // HKEY_LOCAL_MACHINE\SOFTWARE\ORACLE\HOME2... 
                 // ORACLE_HOME REG_SZ C:\oracle\product\11.1.0\ebs_crde
-                var result = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ORACLE\HOME" + lastHomeID)
-                    .GetValue("ORACLE_HOME");
+                using var homeKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ORACLE\HOME" + lastHomeID);
+                var result = homeKey?.GetValue("ORACLE_HOME");
 
                 if (result != null)
                     return result.ToString();
@@ -403,24 +403,25 @@ public class Oracle : IDisposable
             // Versão 64 bits rodando no windows 32
             // Busca pela chave KEY_"NOME_CLIENT_ORACLE"
             // TNS_ADMIN REG_EXPAND_SZ C:\oracle\ora92\NETWORK\ADMIN; C:\oracle\ora31\NETWORK\ADMIN; C:\ORACLE\ORA121\NETWORK\ADMIN
-            var rootKeys = rk.OpenSubKey(@"SOFTWARE\ORACLE").GetSubKeyNames();
+            using var oracleKey = rk.OpenSubKey(@"SOFTWARE\ORACLE");
+            var rootKeys = oracleKey.GetSubKeyNames();
 
             // Scans the subkeys of SOFTWARE\ORACLE whose names start with "key_ora",
             // case-insensitive. The first TNS_ADMIN folder found that contains TNSNAMES.ORA wins.
             for (var i = 0; i <= rootKeys.GetUpperBound(0); i++)
                 if (rootKeys[i].ToString().ToLower().StartsWith("key_ora"))
                 {
-                    var result = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ORACLE\" + rootKeys[i])
-                        .GetValue("TNS_ADMIN");
+                    using var clientKey = oracleKey.OpenSubKey(rootKeys[i]);
+                    var result = clientKey.GetValue("TNS_ADMIN");
                     if (result != null)
                     {
-                        var path = result.ToString();
-
-                        if (File.Exists(Path.Combine(path, "TNSNAMES.ORA")))
-                        {
-                            file = Path.Combine(path, "TNSNAMES.ORA");
-                            return file;
-                        }
+                        // TNS_ADMIN may list several folders separated by semicolons
+                        foreach (var path in result.ToString().Split(';'))
+                            if (File.Exists(Path.Combine(path.Trim(), "TNSNAMES.ORA")))
+                            {
+                                file = Path.Combine(path.Trim(), "TNSNAMES.ORA");
+                                return file;
+                            }
                     }
                 }
 
@@ -480,7 +481,7 @@ public class Oracle : IDisposable
                     var index = 0;
 
                     matches = Regex.Matches(
-                        My.MyProject.Computer.FileSystem.ReadAllText(fileInfo.FullName), pattern);
+                        "\n" + My.MyProject.Computer.FileSystem.ReadAllText(fileInfo.FullName), pattern);
                     for (index = 0; index <= matches.Count - 1; index++)
                     {
                         var value = matches[index].Value.Trim();

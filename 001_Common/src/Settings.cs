@@ -194,7 +194,7 @@ namespace Common
             foreach (string data in section_data.Split('\0'))
             {
                 var data1 = data.Split(new[]{'='}, 2);
-                setting_list.Add(new KeyValuePair<string, string>(data1[0], data1[1]));
+                setting_list.Add(new KeyValuePair<string, string>(data1[0], data1.Length > 1 ? data1[1] : string.Empty));
             }
 
             return setting_list;

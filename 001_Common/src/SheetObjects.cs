@@ -45,10 +45,14 @@ namespace Common
             var serializer = new XmlSerializer(GetType());
 
             var writer = new StreamWriter(_fileName);
-
-            serializer.Serialize(writer, this);
-
-            writer.Close();
+            try
+            {
+                serializer.Serialize(writer, this);
+            }
+            finally
+            {
+                writer.Close();
+            }
         }
 
         public static SheetObjects Load(string _fileName)
@@ -61,6 +65,7 @@ namespace Common
             try
             {
                 sheet = (SheetObjects)serializer.Deserialize(reader);
+                sheet._fileName = _fileName;
             }
             finally
             {

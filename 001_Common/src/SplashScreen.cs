@@ -159,8 +159,8 @@ namespace Common
                 // no size up to 24 overflows the loop ends at 25.
                 for (fontSize = 1; fontSize <= 24; fontSize++)
                 {
-                    Font f = new Font("Calibri", fontSize, FontStyle.Regular, GraphicsUnit.Pixel);
-                    Font fb = new Font("Calibri", fontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+                    using Font f = new Font("Calibri", fontSize, FontStyle.Regular, GraphicsUnit.Pixel);
+                    using Font fb = new Font("Calibri", fontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 
                     if (e.Graphics.MeasureString(Label1 + @" ", f, 400, StringFormat.GenericTypographic).Width + e.Graphics.MeasureString(Label2, fb, 400, StringFormat.GenericTypographic).Width > 350)
                         break;
@@ -169,22 +169,22 @@ namespace Common
                 // One size below the loop's exit value is the largest that fitted, so 18 gives 17
                 // and 25 gives 24. The xpos below centres the title in the 399-pixel client width:
                 // with widths of 150 and 100, (399 - 150 - 100) / 2 = 74.5.
-                Font font = new Font("Calibri", fontSize - 1, FontStyle.Regular, GraphicsUnit.Pixel);
-                Font fontb = new Font("Calibri", fontSize - 1, FontStyle.Bold, GraphicsUnit.Pixel);
+                using Font font = new Font("Calibri", fontSize - 1, FontStyle.Regular, GraphicsUnit.Pixel);
+                using Font fontb = new Font("Calibri", fontSize - 1, FontStyle.Bold, GraphicsUnit.Pixel);
 
                 // calculate xpos of strings so that the text is centered on the form
-                float xpos = Convert.ToSingle((ClientSize.Width - e.Graphics.MeasureString(Label1.Insert(2, "  "), font, 400, StringFormat.GenericTypographic).Width -
+                float xpos = Convert.ToSingle((ClientSize.Width - e.Graphics.MeasureString(Label1 + " ", font, 400, StringFormat.GenericTypographic).Width -
                     e.Graphics.MeasureString(Label2, fontb, 400, StringFormat.GenericTypographic).Width) / 2);
 
-                StringFormat format = new StringFormat
+                using StringFormat format = new StringFormat
                 {
                     LineAlignment = StringAlignment.Center,
                     Alignment = StringAlignment.Near
                 };
                 e.Graphics.DrawString(Label1, font, System.Drawing.Brushes.Black, xpos, 220, format);
-                // Label2 starts where Label1 ends, measured with one space inserted, and both are
+                // Label2 starts where Label1 ends, measured with one space after it, and both are
                 // vertically centred on y = 220.
-                e.Graphics.DrawString(Label2, fontb, System.Drawing.Brushes.Black, xpos + e.Graphics.MeasureString(Label1.Insert(1, " "), font, 400, StringFormat.GenericTypographic).Width, 220, format);
+                e.Graphics.DrawString(Label2, fontb, System.Drawing.Brushes.Black, xpos + e.Graphics.MeasureString(Label1 + " ", font, 400, StringFormat.GenericTypographic).Width, 220, format);
             }
             catch
             {

@@ -89,10 +89,12 @@ namespace Common
             try
             {
                 machineDE = new DirectoryEntry("WinNT://" + serverName);
+                // Binding reaches the server, so an unreachable one fails here
+                var dummy = machineDE.NativeObject;
             }
             catch (Exception)
             {
-                // Dont need to do anything here
+                machineDE = null;
             }
 
             if (machineDE == null && string.IsNullOrEmpty(logOnServerName) && serverName != ".")
@@ -102,10 +104,12 @@ namespace Common
                 try
                 {
                     machineDE = new DirectoryEntry("WinNT://" + serverName);
+                    // Binding reaches the server, so an unreachable one fails here
+                    var dummy = machineDE.NativeObject;
                 }
                 catch (Exception)
                 {
-                    // Dont need to do anything here
+                    machineDE = null;
                 }
             }
 
@@ -123,8 +127,9 @@ namespace Common
                 {
                     groups.Add(childDE.Name);
                 }
-
+                childDE.Dispose();
             }
+            machineDE.Dispose();
 
             return groups;
         }
@@ -165,10 +170,12 @@ namespace Common
             try
             {
                 machineDE = new DirectoryEntry("WinNT://" + serverName);
+                // Binding reaches the server, so an unreachable one fails here
+                var dummy = machineDE.NativeObject;
             }
             catch (Exception)
             {
-                // Dont need to do anything here
+                machineDE = null;
             }
 
             if (machineDE == null && string.IsNullOrEmpty(logOnServerName) && serverName != ".")
@@ -177,10 +184,12 @@ namespace Common
                 try
                 {
                     machineDE = new DirectoryEntry("WinNT://" + serverName);
+                    // Binding reaches the server, so an unreachable one fails here
+                    var dummy = machineDE.NativeObject;
                 }
                 catch (Exception)
                 {
-                    // Dont need to do anything here
+                    machineDE = null;
                 }
             }
 
@@ -198,7 +207,9 @@ namespace Common
                 {
                     users.Add(childDE.Name);
                 }
+                childDE.Dispose();
             }
+            machineDE.Dispose();
 
             return users;
         }
@@ -218,6 +229,7 @@ namespace Common
         /// <param name="userName">the name of the user account</param>
         /// <param name="logOnServerName">the name of the logon server</param>
         /// 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static ArrayList GetAllGroupsOfUser(string userName, string logOnServerName)
         {
             lock (static_GetAllGroupsOfUser_groups_Init)
@@ -250,11 +262,11 @@ namespace Common
                 }
             }
 
-            // If the user name supplied has changed then reload the groups
-            if (static_GetAllGroupsOfUser_lastUserName != userName)
+            // If the user name or logon server supplied has changed then reload the groups
+            if (static_GetAllGroupsOfUser_lastUserName != logOnServerName + "\\" + userName)
             {
 
-                static_GetAllGroupsOfUser_lastUserName = userName;
+                static_GetAllGroupsOfUser_lastUserName = null;
 
                 // Create a local ArrayList
                 static_GetAllGroupsOfUser_groups = new ArrayList();
@@ -281,10 +293,13 @@ namespace Common
                 try
                 {
                     userDE = new DirectoryEntry("WinNT://" + serverName + "/" + userName + ", user");
+                    // Binding reaches the server, so an unreachable one fails here
+                    var dummy = userDE.NativeObject;
                 }
                 catch (Exception)
                 {
-                    // Dont need to do anything here
+                    // Only where the short name is tried below; else reading the groups reports the failure
+                    if (string.IsNullOrEmpty(logOnServerName) && serverName != ".") userDE = null;
                 }
 
                 if (userDE == null && string.IsNullOrEmpty(logOnServerName) && serverName != ".")
@@ -304,10 +319,15 @@ namespace Common
 
                 if (userDE != null)
                 {
-                    foreach (object group in (ActiveDs.IADsMembers)userDE.Invoke("groups"))
+                    using (userDE)
                     {
-                        static_GetAllGroupsOfUser_groups.Add(((ActiveDs.IADsGroup)group).Name);
+                        foreach (object group in (ActiveDs.IADsMembers)userDE.Invoke("groups"))
+                        {
+                            static_GetAllGroupsOfUser_groups.Add(((ActiveDs.IADsGroup)group).Name);
+                        }
                     }
+                    // Kept only once the groups are read, so a failed lookup is tried again
+                    static_GetAllGroupsOfUser_lastUserName = logOnServerName + "\\" + userName;
                 }
             }
 
@@ -336,7 +356,7 @@ namespace Common
 
             if (string.IsNullOrEmpty(static_GetLogOnServerName_logonServerName))
             {
-                static_GetLogOnServerName_logonServerName = Environment.GetEnvironmentVariable("LOGONSERVER").Replace(@"\\", null);
+                static_GetLogOnServerName_logonServerName = Environment.GetEnvironmentVariable("LOGONSERVER")?.Replace(@"\\", null) ?? GetMyComputerName();
             }
 
             return static_GetLogOnServerName_logonServerName;

@@ -106,7 +106,7 @@ namespace Common
         {
             try
             {
-                GetDirectoryEntry(login); // If this is invalid, it will throw an exception
+                GetDirectoryEntry(login).Dispose(); // If this is invalid, it will throw an exception
                 return true;
             }
             catch
@@ -138,10 +138,13 @@ namespace Common
             }
             else
             {
-                principalContext = new PrincipalContext(ContextType.Domain);
+                principalContext = new PrincipalContext(ContextType.Domain, domainName);
             }
 
-            return principalContext.ValidateCredentials(accountName, password);
+            using (principalContext)
+            {
+                return principalContext.ValidateCredentials(accountName, password);
+            }
         }
 
         /// <summary>
@@ -151,7 +154,7 @@ namespace Common
         /// <returns>the names of the account</returns>
         public static AccountInfo GetAccountInfo(string login)
         {
-            DirectoryEntry de = GetDirectoryEntry(login);
+            using DirectoryEntry de = GetDirectoryEntry(login);
             string firstName = Convert.ToString(de.Properties["givenname"].Value);
             string lastName;
 
@@ -181,7 +184,8 @@ namespace Common
         /// <returns>THE AccountType enum as needed</returns>
         public static AccountType GetAccountType(string login)
         {
-            switch (GetDirectoryEntry(login).SchemaEntry.Name.ToUpper())
+            using DirectoryEntry de = GetDirectoryEntry(login);
+            switch (de.SchemaEntry.Name.ToUpper())
             {
                 case "USER":
                     return AccountType.User;
@@ -224,18 +228,18 @@ namespace Common
         {
             string searchPath = string.Empty;
             string searchFilter = string.Empty;
-            string netbiosDomain = string.Empty;
+            string netbiosDomain = dnsDomainName;
 
             try
             {
-                DirectoryEntry RootDse = new DirectoryEntry(string.Format("LDAP://{0}/RootDSE", dnsDomainName));
+                using DirectoryEntry RootDse = new DirectoryEntry(string.Format("LDAP://{0}/RootDSE", dnsDomainName));
                 string configurationNamingContext = RootDse.Properties["configurationNamingContext"][0].ToString();
 
                 searchPath = "LDAP://cn=Partitions," + configurationNamingContext;
                 searchFilter = string.Format("(&(objectcategory=Crossref)(dnsRoot={0})(netBIOSName=*))", EscapeLdapFilterValue(dnsDomainName));
 
-                DirectoryEntry entry = new DirectoryEntry(searchPath);
-                DirectorySearcher ds = new DirectorySearcher(entry);
+                using DirectoryEntry entry = new DirectoryEntry(searchPath);
+                using DirectorySearcher ds = new DirectorySearcher(entry);
 
                 ds.SearchScope = SearchScope.OneLevel;
                 ds.Filter = searchFilter;
@@ -264,7 +268,7 @@ namespace Common
         /// <returns>a DirectoryEntry</returns>
         private static DirectoryEntry GetADDirectoryEntry(string domainName, string accountName)
         {
-            var de = new DirectoryEntry("LDAP://" + domainName);
+            using var de = new DirectoryEntry("LDAP://" + domainName);
 
             //////////////////////////////////////////////////////
             // Checking to see if can connect to the domain.
@@ -272,7 +276,7 @@ namespace Common
             //
             //////////////////////////////////////////////////////
 
-            var ds = new DirectorySearcher(de)
+            using var ds = new DirectorySearcher(de)
             {
                 Filter = "(SAMAccountName=" + EscapeLdapFilterValue(accountName) + ")"
             };
@@ -335,7 +339,7 @@ namespace Common
         /// <returns>a list of groups</returns>
         private static List<string> GetADGroupsOfUser(string domainName, string accountName)
         {
-            var ds = new DirectorySearcher("LDAP://" + domainName)
+            using var ds = new DirectorySearcher("LDAP://" + domainName)
             {
                 Filter = "(SAMAccountName=" + EscapeLdapFilterValue(accountName) + ")"
             };

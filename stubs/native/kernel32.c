@@ -312,6 +312,10 @@ int GetPrivateProfileSectionW(const wc *app, wc *ret, int size, const wc *file)
                 append(&list, k, kl, 0);
                 append(&list, (const wc *)u"=", 1, 0);
                 append(&list, v, vl, 1);
+            } else {
+                /* as Windows does, comments and lines without "=" come back whole */
+                k = ini.lines[i].text; kl = ini.lines[i].len; trim(&k, &kl);
+                if (kl) append(&list, k, kl, 1);
             }
     }
     release(&ini);

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Xunit;
 
 namespace Common.Tests
@@ -13,6 +14,9 @@ namespace Common.Tests
         [Fact]
         public void NamesOfThisMachine()
         {
+            typeof(WinGroupsUsers).GetField("static_GetLogOnServerName_logonServerName", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Environment.SetEnvironmentVariable("LOGONSERVER", null);
+            Assert.Equal(Computer, WinGroupsUsers.GetLogOnServerName());
             Environment.SetEnvironmentVariable("LOGONSERVER", @"\\" + Computer);
             Assert.Equal(Environment.MachineName, Computer);
             Assert.Equal(Environment.UserName, WinGroupsUsers.GetMyUserName());
@@ -23,8 +27,10 @@ namespace Common.Tests
         public void DirectoryListsFailInsteadOfAnsweringWrongly()
         {
             Environment.SetEnvironmentVariable("LOGONSERVER", @"\\" + Computer);
-            Assert.ThrowsAny<Exception>(() => WinGroupsUsers.GetAllGroups());
-            Assert.ThrowsAny<Exception>(() => WinGroupsUsers.GetAllUsers());
+            Assert.Equal("Unable to access logon server", Assert.ThrowsAny<Exception>(() => WinGroupsUsers.GetAllGroups()).Message);
+            Assert.Equal("Unable to access logon server", Assert.ThrowsAny<Exception>(() => WinGroupsUsers.GetAllUsers()).Message);
+            Assert.ThrowsAny<Exception>(() => WinGroupsUsers.GetAllGroupsOfUser("nobody"));
+            Assert.ThrowsAny<Exception>(() => WinGroupsUsers.GetAllGroupsOfUser("nobody"));
             Assert.ThrowsAny<Exception>(() => WinGroupsUsers2.GetAccountType(Computer + @"\nobody"));
             Assert.ThrowsAny<Exception>(() => WinGroupsUsers2.GetGroupsOfUser(Computer + @"\nobody"));
         }

@@ -35,6 +35,7 @@ namespace Common.Tests
             try { wrong = Crypto.Decrypt(encrypted, "key two"); }
             catch (System.Security.Cryptography.CryptographicException) { wrong = null; }
             Assert.NotEqual("licence data", wrong);
+            Assert.Equal("Grüße, Ærø", Crypto.Decrypt(Crypto.Encrypt("Grüße, Ærø", "key one"), "key one"));
         }
 
         [Fact]
@@ -74,6 +75,10 @@ namespace Common.Tests
             Assert.Equal(new[] { "o1", "Line" }, new[] { loadedObject.Id, loadedObject.ObjectType });
             Assert.Equal(10.5, loadedObject.BoundingRectangle.Right);
             Assert.Equal(new[] { "colour=red", "layer=2" }, loadedObject.Attributes.ConvertAll(a => a.Name + "=" + a.Value));
+
+            loaded.Units = "cm";
+            loaded.Save();
+            Assert.Equal("cm", SheetObjects.Load(file).Units);
         }
 
         private enum Described

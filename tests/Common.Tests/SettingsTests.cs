@@ -56,12 +56,12 @@ namespace Common.Tests
         [Fact]
         public void SaveSettingsMergesIntoTheSection()
         {
-            Settings.SaveSetting(_ini, "S", "kept", "old");
-            Settings.SaveSetting(_ini, "S", "changed", "old");
+            File.WriteAllText(_ini, "[S]\r\n; a comment\r\nkept=old\r\nchanged=old\r\n", System.Text.Encoding.Unicode);
             Settings.SaveSettings(_ini, "S", new Dictionary<string, string> { { "CHANGED", "new" }, { "added", "a=b" } });
 
             var values = Settings.GetSettings(_ini, "S").ToDictionary(p => p.Key, p => p.Value, StringComparer.OrdinalIgnoreCase);
-            Assert.Equal(3, values.Count);
+            Assert.Equal(4, values.Count);
+            Assert.Contains("; a comment", File.ReadAllText(_ini));
             Assert.Equal("old", values["kept"]);
             Assert.Equal("new", values["changed"]);
             Assert.Equal("a=b", values["added"]);

@@ -98,7 +98,7 @@ namespace Common.Extensions
             for (var index = 0; index < processesByName.Length; index++)
             {
                 processIndexdName = index == 0 ? processName : $"{processName}#{index}";
-                var processId = new PerformanceCounter("Process", "ID Process", processIndexdName);
+                using var processId = new PerformanceCounter("Process", "ID Process", processIndexdName);
                 if ((int)processId.NextValue() == pid)
                 {
                     return processIndexdName;
@@ -110,7 +110,7 @@ namespace Common.Extensions
 
         private static Process FindPidFromIndexedProcessName(string indexedProcessName)
         {
-            var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName);
+            using var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName);
             // The float counter value is cast to int, and GetProcessById throws if the parent has
             // already exited.
             return Process.GetProcessById((int)parentId.NextValue());

@@ -112,8 +112,13 @@ namespace Common.Progress
         {
             if (_children != null) throw new NotSupportedException("Can't increment because using child elements");
             // Stopping at MaxSteps keeps the step percentage from going past 100.
-            if (_progressStep == MaxSteps) return;
-            Interlocked.Increment(ref _progressStep);
+            // The step is only raised if no other thread raised it since it was read.
+            int step;
+            do
+            {
+                step = _progressStep;
+                if (step == MaxSteps) return;
+            } while (Interlocked.CompareExchange(ref _progressStep, step + 1, step) != step);
             Progress = CalculateProgress();
         }
 
