@@ -263,7 +263,8 @@ namespace Common
             }
 
             // If the user name or logon server supplied has changed then reload the groups
-            if (static_GetAllGroupsOfUser_lastUserName != logOnServerName + "\\" + userName)
+            var cacheKey = logOnServerName + "\\" + userName;
+            if (static_GetAllGroupsOfUser_lastUserName != cacheKey)
             {
 
                 static_GetAllGroupsOfUser_lastUserName = null;
@@ -327,7 +328,7 @@ namespace Common
                         }
                     }
                     // Kept only once the groups are read, so a failed lookup is tried again
-                    static_GetAllGroupsOfUser_lastUserName = logOnServerName + "\\" + userName;
+                    static_GetAllGroupsOfUser_lastUserName = cacheKey;
                 }
             }
 
