@@ -1,9 +1,7 @@
 using System;
 using System.DirectoryServices;
 using System.Runtime.InteropServices;
-using Microsoft.VisualBasic;
 using System.Collections;
-using Microsoft.VisualBasic.CompilerServices;
 
 namespace Common
 {
@@ -12,12 +10,12 @@ namespace Common
 
     public partial class WinGroupsUsers
     {
-        private static ArrayList static_GetAllGroupsOfUser_groups;
-        private static string static_GetAllGroupsOfUser_lastUserName;
-        private static string static_GetLogOnServerName_logonServerName;
-        private static string static_GetMyDomainName_domainName;
-        private static string static_GetMyComputerName_computerName;
-        private static string static_GetMyUserName_userName;
+        private static ArrayList _groupsOfUser;
+        private static string _groupsOfUserKey;
+        private static string _logOnServerName;
+        private static string _domainName;
+        private static string _computerName;
+        private static string _userName;
 
         #region DLL imports for NetWkstaGetInfo function
 
@@ -232,45 +230,15 @@ namespace Common
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static ArrayList GetAllGroupsOfUser(string userName, string logOnServerName)
         {
-            lock (static_GetAllGroupsOfUser_groups_Init)
-            {
-                try
-                {
-                    if (InitStaticVariableHelper(static_GetAllGroupsOfUser_groups_Init))
-                    {
-                        static_GetAllGroupsOfUser_groups = null;
-                    }
-                }
-                finally
-                {
-                    static_GetAllGroupsOfUser_groups_Init.State = 1;
-                }
-            }
-
-            lock (static_GetAllGroupsOfUser_lastUserName_Init)
-            {
-                try
-                {
-                    if (InitStaticVariableHelper(static_GetAllGroupsOfUser_lastUserName_Init))
-                    {
-                        static_GetAllGroupsOfUser_lastUserName = null;
-                    }
-                }
-                finally
-                {
-                    static_GetAllGroupsOfUser_lastUserName_Init.State = 1;
-                }
-            }
-
             // If the user name or logon server supplied has changed then reload the groups
             var cacheKey = logOnServerName + "\\" + userName;
-            if (static_GetAllGroupsOfUser_lastUserName != cacheKey)
+            if (_groupsOfUserKey != cacheKey)
             {
 
-                static_GetAllGroupsOfUser_lastUserName = null;
+                _groupsOfUserKey = null;
 
                 // Create a local ArrayList
-                static_GetAllGroupsOfUser_groups = new ArrayList();
+                _groupsOfUser = new ArrayList();
 
                 string serverName;
 
@@ -324,15 +292,15 @@ namespace Common
                     {
                         foreach (object group in (ActiveDs.IADsMembers)userDE.Invoke("groups"))
                         {
-                            static_GetAllGroupsOfUser_groups.Add(((ActiveDs.IADsGroup)group).Name);
+                            _groupsOfUser.Add(((ActiveDs.IADsGroup)group).Name);
                         }
                     }
                     // Kept only once the groups are read, so a failed lookup is tried again
-                    static_GetAllGroupsOfUser_lastUserName = cacheKey;
+                    _groupsOfUserKey = cacheKey;
                 }
             }
 
-            return static_GetAllGroupsOfUser_groups;
+            return _groupsOfUser;
         }
 
         /// <summary>
@@ -340,27 +308,12 @@ namespace Common
         /// </summary>
         public static string GetLogOnServerName()
         {
-            lock (static_GetLogOnServerName_logonServerName_Init)
+            if (string.IsNullOrEmpty(_logOnServerName))
             {
-                try
-                {
-                    if (InitStaticVariableHelper(static_GetLogOnServerName_logonServerName_Init))
-                    {
-                        static_GetLogOnServerName_logonServerName = null;
-                    }
-                }
-                finally
-                {
-                    static_GetLogOnServerName_logonServerName_Init.State = 1;
-                }
+                _logOnServerName = Environment.GetEnvironmentVariable("LOGONSERVER")?.Replace(@"\\", null) ?? GetMyComputerName();
             }
 
-            if (string.IsNullOrEmpty(static_GetLogOnServerName_logonServerName))
-            {
-                static_GetLogOnServerName_logonServerName = Environment.GetEnvironmentVariable("LOGONSERVER")?.Replace(@"\\", null) ?? GetMyComputerName();
-            }
-
-            return static_GetLogOnServerName_logonServerName;
+            return _logOnServerName;
         }
 
         private static string GetMachineNetBiosDomain()
@@ -392,27 +345,12 @@ namespace Common
         /// </summary>
         public static string GetMyDomainName()
         {
-            lock (static_GetMyDomainName_domainName_Init)
+            if (string.IsNullOrEmpty(_domainName))
             {
-                try
-                {
-                    if (InitStaticVariableHelper(static_GetMyDomainName_domainName_Init))
-                    {
-                        static_GetMyDomainName_domainName = null;
-                    }
-                }
-                finally
-                {
-                    static_GetMyDomainName_domainName_Init.State = 1;
-                }
+                _domainName = GetMachineNetBiosDomain();
             }
 
-            if (string.IsNullOrEmpty(static_GetMyDomainName_domainName))
-            {
-                static_GetMyDomainName_domainName = GetMachineNetBiosDomain();
-            }
-
-            return static_GetMyDomainName_domainName;
+            return _domainName;
         }
 
         /// <summary>
@@ -420,27 +358,12 @@ namespace Common
         /// </summary>
         public static string GetMyComputerName()
         {
-            lock (static_GetMyComputerName_computerName_Init)
+            if (string.IsNullOrEmpty(_computerName))
             {
-                try
-                {
-                    if (InitStaticVariableHelper(static_GetMyComputerName_computerName_Init))
-                    {
-                        static_GetMyComputerName_computerName = null;
-                    }
-                }
-                finally
-                {
-                    static_GetMyComputerName_computerName_Init.State = 1;
-                }
+                _computerName = Environment.MachineName;
             }
 
-            if (string.IsNullOrEmpty(static_GetMyComputerName_computerName))
-            {
-                static_GetMyComputerName_computerName = Environment.MachineName;
-            }
-
-            return static_GetMyComputerName_computerName;
+            return _computerName;
         }
 
         /// <summary>
@@ -448,53 +371,14 @@ namespace Common
         /// </summary>
         public static string GetMyUserName()
         {
-            lock (static_GetMyUserName_userName_Init)
+            if (string.IsNullOrEmpty(_userName))
             {
-                try
-                {
-                    if (InitStaticVariableHelper(static_GetMyUserName_userName_Init))
-                    {
-                        static_GetMyUserName_userName = null;
-                    }
-                }
-                finally
-                {
-                    static_GetMyUserName_userName_Init.State = 1;
-                }
+                _userName = Environment.UserName;
             }
 
-            if (string.IsNullOrEmpty(static_GetMyUserName_userName))
-            {
-                static_GetMyUserName_userName = Environment.UserName;
-            }
-
-            return static_GetMyUserName_userName;
+            return _userName;
         }
 
         #endregion
-
-        private static bool InitStaticVariableHelper(StaticLocalInitFlag flag)
-        {
-            if (flag.State == 0)
-            {
-                flag.State = 2;
-                return true;
-            }
-            else if (flag.State == 2)
-            {
-                throw new IncompleteInitialization();
-            }
-            else
-            {
-                return false;
-            }
-        }
-
-        private static readonly StaticLocalInitFlag static_GetAllGroupsOfUser_groups_Init = new StaticLocalInitFlag();
-        private static readonly StaticLocalInitFlag static_GetAllGroupsOfUser_lastUserName_Init = new StaticLocalInitFlag();
-        private static readonly StaticLocalInitFlag static_GetLogOnServerName_logonServerName_Init = new StaticLocalInitFlag();
-        private static readonly StaticLocalInitFlag static_GetMyDomainName_domainName_Init = new StaticLocalInitFlag();
-        private static readonly StaticLocalInitFlag static_GetMyComputerName_computerName_Init = new StaticLocalInitFlag();
-        private static readonly StaticLocalInitFlag static_GetMyUserName_userName_Init = new StaticLocalInitFlag();
     }
 }

@@ -14,7 +14,7 @@ namespace Common.Tests
         [Fact]
         public void NamesOfThisMachine()
         {
-            typeof(WinGroupsUsers).GetField("static_GetLogOnServerName_logonServerName", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(WinGroupsUsers).GetField("_logOnServerName", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Environment.SetEnvironmentVariable("LOGONSERVER", null);
             Assert.Equal(Computer, WinGroupsUsers.GetLogOnServerName());
             Environment.SetEnvironmentVariable("LOGONSERVER", @"\\" + Computer);
