@@ -53,7 +53,7 @@ public class Oracle : IDisposable
     public Oracle(string tns, string user, string password)
     {
         // oraoledb.oracle
-        var isNeedTrySecound = false;
+        var needsSecondTry = false;
 
         try
         {
@@ -74,7 +74,7 @@ public class Oracle : IDisposable
             // compared case-insensitively. Any other failure is rethrown as a plain Exception with
             // the same message and the original as inner exception.
             if (ex.Message.ToLower().IndexOf("OraOLEDB.Oracle.1".ToLower()) > -1)
-                isNeedTrySecound = true;
+                needsSecondTry = true;
             else
                 throw new Exception(ex.Message, ex);
         }
@@ -82,7 +82,7 @@ public class Oracle : IDisposable
         // Here the using captures the connection object whose Open failed and disposes it at the
         // end of the block. The new MSDAORA connection stays assigned and open, and if it cannot
         // open either, that exception propagates from the constructor.
-        if (isNeedTrySecound)
+        if (needsSecondTry)
             using (_connection)
             {
                 var connection = "Provider=MSDAORA.1;Data Source=" + tns + ";User Id=" + user + ";Password=" +
@@ -270,7 +270,7 @@ public class Oracle : IDisposable
     public ArrayList GetTables(string schema)
     {
         var restrictions = new string[4];
-        ArrayList views = null;
+        ArrayList tables = null;
 
         if (!string.IsNullOrEmpty(schema))
             restrictions[1] = schema;
@@ -283,12 +283,12 @@ public class Oracle : IDisposable
         {
             if (dtView.Rows.Count > 0)
             {
-                views = new ArrayList();
-                foreach (DataRow dr in dtView.Rows) views.Add(dr["TABLE_NAME"].ToString());
+                tables = new ArrayList();
+                foreach (DataRow dr in dtView.Rows) tables.Add(dr["TABLE_NAME"].ToString());
             }
         }
 
-        return views;
+        return tables;
     }
 
     /// <summary>

@@ -14,18 +14,18 @@ namespace Common
             {
                 if (String.IsNullOrEmpty(_osTempDirectory))
                 {
-                    String directory_name = Environment.GetEnvironmentVariable("TEMP");
-                    if (String.IsNullOrEmpty(directory_name))
+                    String directoryName = Environment.GetEnvironmentVariable("TEMP");
+                    if (String.IsNullOrEmpty(directoryName))
                         throw new Exception("TEMP directory is not defined. Please first set operating system environment variable 'TEMP' to correct folder");
 
-                    if (!directory_name.EndsWith(Path.DirectorySeparatorChar.ToString()))
-                        directory_name += Path.DirectorySeparatorChar;
+                    if (!directoryName.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                        directoryName += Path.DirectorySeparatorChar;
 
-                    if (!Directory.Exists(directory_name))
-                        throw new Exception("TEMP directory '" + directory_name +
+                    if (!Directory.Exists(directoryName))
+                        throw new Exception("TEMP directory '" + directoryName +
                                             "' not found. Please first set operating system environment variable 'TEMP' to correct folder");
 
-                    _osTempDirectory = directory_name;
+                    _osTempDirectory = directoryName;
 
                 }
                 return _osTempDirectory;

@@ -168,12 +168,12 @@ namespace Common
         public static IList<KeyValuePair<string, string>> GetSettings(string fileName, string section)
         {
             int bufferSize = Convert.ToInt32(Math.Pow(2, 15)); // initial size of the buffer
-            string section_data = string.Empty;
+            string sectionData = string.Empty;
 
             while (bufferSize < int.MaxValue)
             {
-                section_data = new string(Strings.Chr(0), bufferSize); // init buffer
-                int result = GetPrivateProfileSection(section, section_data, section_data.Length, fileName);
+                sectionData = new string(Strings.Chr(0), bufferSize); // init buffer
+                int result = GetPrivateProfileSection(section, sectionData, sectionData.Length, fileName);
 
                 // -> the supplied buffer is large enough to hold the entire section and its keys.
                 if (result == 0)
@@ -183,21 +183,21 @@ namespace Common
                 }
                 if (result < bufferSize - 2)
                 {
-                    section_data = section_data.Substring(0, result - 1);
+                    sectionData = sectionData.Substring(0, result - 1);
                     break;
                 }
                 else
                     bufferSize += Convert.ToInt32(Math.Pow(2, 10));
             }
 
-            var setting_list = new List<KeyValuePair<string, string>>();
-            foreach (string data in section_data.Split('\0'))
+            var settingList = new List<KeyValuePair<string, string>>();
+            foreach (string data in sectionData.Split('\0'))
             {
-                var data1 = data.Split(new[]{'='}, 2);
-                setting_list.Add(new KeyValuePair<string, string>(data1[0], data1.Length > 1 ? data1[1] : string.Empty));
+                var keyAndValue = data.Split(new[]{'='}, 2);
+                settingList.Add(new KeyValuePair<string, string>(keyAndValue[0], keyAndValue.Length > 1 ? keyAndValue[1] : string.Empty));
             }
 
-            return setting_list;
+            return settingList;
         }
 
         public static void CopySection(string source,
@@ -220,8 +220,8 @@ namespace Common
 
             keys = GetSetting(source, sourceSection);
 
-            foreach (var Key in keys)
-                SaveSetting(target, targetSection, Key, GetSetting(source, sourceSection, Key, ""));
+            foreach (var key in keys)
+                SaveSetting(target, targetSection, key, GetSetting(source, sourceSection, key, ""));
         }
 
         public static bool GetBooleanSetting(string fileName, string section, string key, bool defaultValue)

@@ -55,17 +55,17 @@ namespace Common
             }
         }
 
-        public static SheetObjects Load(string _fileName)
+        public static SheetObjects Load(string fileName)
         {
             SheetObjects sheet = null;
 
             var serializer = new XmlSerializer(typeof (SheetObjects));
 
-            var reader = new StreamReader(_fileName);
+            var reader = new StreamReader(fileName);
             try
             {
                 sheet = (SheetObjects)serializer.Deserialize(reader);
-                sheet._fileName = _fileName;
+                sheet._fileName = fileName;
             }
             finally
             {

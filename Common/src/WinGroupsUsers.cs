@@ -330,9 +330,9 @@ namespace Common
             {
                 // Marshal the returned information to a structure
 
-                WKSTA_INFO_100 wksta_info = (WKSTA_INFO_100)Marshal.PtrToStructure(pWkstaInfo, typeof(WKSTA_INFO_100));
+                WKSTA_INFO_100 wkstaInfo = (WKSTA_INFO_100)Marshal.PtrToStructure(pWkstaInfo, typeof(WKSTA_INFO_100));
 
-                result = wksta_info.wki100_langroup;
+                result = wkstaInfo.wki100_langroup;
 
                 NetApiBufferFree(pWkstaInfo);
             }

@@ -232,8 +232,8 @@ namespace Common
 
             try
             {
-                using DirectoryEntry RootDse = new DirectoryEntry(string.Format("LDAP://{0}/RootDSE", dnsDomainName));
-                string configurationNamingContext = RootDse.Properties["configurationNamingContext"][0].ToString();
+                using DirectoryEntry rootDse = new DirectoryEntry(string.Format("LDAP://{0}/RootDSE", dnsDomainName));
+                string configurationNamingContext = rootDse.Properties["configurationNamingContext"][0].ToString();
 
                 searchPath = "LDAP://cn=Partitions," + configurationNamingContext;
                 searchFilter = string.Format("(&(objectcategory=Crossref)(dnsRoot={0})(netBIOSName=*))", EscapeLdapFilterValue(dnsDomainName));

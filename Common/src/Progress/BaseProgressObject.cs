@@ -33,7 +33,7 @@ namespace Common.Progress
         /// Percent per unit of factor: 100 divided by the sum of all child factors. For example,
         /// factors 1 and 3 give 25.
         /// </summary>
-        private float _perecentFactor;
+        private float _percentFactor;
 
         private int _progress;
         /// <summary>
@@ -145,7 +145,7 @@ namespace Common.Progress
 
             // Recomputed on every add, so earlier children's weights shrink as new factors join
             // the sum.
-            _perecentFactor = 100f / _children.Sum(c => c.Factor);
+            _percentFactor = 100f / _children.Sum(c => c.Factor);
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace Common.Progress
             if (_children.All(c => c.Object.Progress == 100)) return 100;
             // For example, a child with factor 1 at 100 and one with factor 3 at 50, at 25 per
             // unit, give 25 + 37.5, truncated to 62.
-            return (int)_children.Sum(c => c.Object.Progress * (c.Factor * (_perecentFactor / 100f)));
+            return (int)_children.Sum(c => c.Object.Progress * (c.Factor * (_percentFactor / 100f)));
         }
 
         /// <summary>
