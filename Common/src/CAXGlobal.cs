@@ -25,7 +25,7 @@ namespace Common
                     _logfile = new Common.LogFile();
                     RegisterLogFileDelegates();
                 }
-                return _logfile as ILogFile;
+                return _logfile;
             }
             set
             {

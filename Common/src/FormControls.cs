@@ -86,7 +86,7 @@ namespace Common {
 
         //---------------------------------------------------------------------------------------------
         public void Enabled(bool value, bool force) {
-            //REM First clear the collection
+            // First clear the collection
             if (!value) {
                 _controlsCollection.Clear();
             }
@@ -113,9 +113,9 @@ namespace Common {
         //---------------------------------------------------------------------------------------------
         private void ChangeControls(Control.ControlCollection controls, bool enabled,
                                           bool force) {
-            //REM Disables all controls (except buttons with 'Cancel' and 'Exit' in the name
-            //REM and StatusStrips and Panels) to the desired boolean.  If a control is already
-            //REM disabled, subsequent calls will not enable that control.
+            // Disables all controls (except buttons with 'Cancel' and 'Exit' in the name
+            // and StatusStrips and Panels) to the desired boolean.  If a control is already
+            // disabled, subsequent calls will not enable that control.
             foreach (Control item in controls) {
                 if (item.HasChildren) {
                     ChangeControls(item.Controls, enabled, force);
@@ -136,9 +136,9 @@ namespace Common {
 
         //---------------------------------------------------------------------------------------------
         private void ChangeMenuItems(Menu.MenuItemCollection menuItems, bool enabled, bool force) {
-            //REM Disables all menu items other than those with 'Exit', 'About', 'Contents' and
-            //REM 'Manual' in their names to the desired boolean.  If a MenuItem is already disabled,
-            //REM subsequent calls will not disable that control.
+            // Disables all menu items other than those with 'Exit', 'About', 'Contents' and
+            // 'Manual' in their names to the desired boolean.  If a MenuItem is already disabled,
+            // subsequent calls will not disable that control.
             foreach (MenuItem item in menuItems) {
                 if (item.MenuItems.Count != 0) {
                     ChangeMenuItems(item.MenuItems, enabled, force);

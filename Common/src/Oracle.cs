@@ -391,7 +391,7 @@ public class Oracle : IDisposable
 
         // The first candidate is <home>\NETWORK\ADMIN\TNSNAMES.ORA, returned straight away if it
         // exists.
-        if (!string.IsNullOrEmpty(oraHome)) file = Path.Combine(oraHome, "NETWORK" + "\\ADMIN" + "\\TNSNAMES.ORA");
+        if (!string.IsNullOrEmpty(oraHome)) file = Path.Combine(oraHome, @"NETWORK\ADMIN\TNSNAMES.ORA");
 
         if (string.IsNullOrEmpty(file) || !File.Exists(file))
         {
@@ -409,7 +409,7 @@ public class Oracle : IDisposable
             // Scans the subkeys of SOFTWARE\ORACLE whose names start with "key_ora",
             // case-insensitive. The first TNS_ADMIN folder found that contains TNSNAMES.ORA wins.
             for (var i = 0; i <= rootKeys.GetUpperBound(0); i++)
-                if (rootKeys[i].ToString().ToLower().StartsWith("key_ora"))
+                if (rootKeys[i].ToLower().StartsWith("key_ora"))
                 {
                     using var clientKey = oracleKey.OpenSubKey(rootKeys[i]);
                     var result = clientKey.GetValue("TNS_ADMIN");
@@ -428,9 +428,9 @@ public class Oracle : IDisposable
             // Versão 32 bits rodando no windows 64
             // NET80/ADMIN/TNSNAMES.ORA
             if (!string.IsNullOrEmpty(oraHome) &&
-                File.Exists(Path.Combine(oraHome, "NET80" + "\\ADMIN" + "\\TNSNAMES.ORA")))
+                File.Exists(Path.Combine(oraHome, @"NET80\ADMIN\TNSNAMES.ORA")))
             {
-                file = Path.Combine(oraHome, "NET80" + "\\ADMIN" + "\\TNSNAMES.ORA");
+                file = Path.Combine(oraHome, @"NET80\ADMIN\TNSNAMES.ORA");
                 return file;
             }
         }
@@ -476,13 +476,9 @@ public class Oracle : IDisposable
 
                 if (fileInfo.Exists && fileInfo.Length > 0)
                 {
-                    MatchCollection matches;
-
-                    var index = 0;
-
-                    matches = Regex.Matches(
+                    var matches = Regex.Matches(
                         "\n" + My.MyProject.Computer.FileSystem.ReadAllText(fileInfo.FullName), pattern);
-                    for (index = 0; index <= matches.Count - 1; index++)
+                    for (var index = 0; index < matches.Count; index++)
                     {
                         var value = matches[index].Value.Trim();
                         // The pattern always contains "=", so a delimiter is always found. For

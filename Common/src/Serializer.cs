@@ -44,8 +44,7 @@ namespace Common
                         unzipper.CopyTo(outputBuffer);
                         outputBuffer.Seek(0, SeekOrigin.Begin);
                         BinaryFormatter binaryFormatter = new BinaryFormatter() {Binder = binder};
-                        Object someObject = binaryFormatter.Deserialize(outputBuffer);
-                        return someObject;
+                        return binaryFormatter.Deserialize(outputBuffer);
                     }
                 }
             }

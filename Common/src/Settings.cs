@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.ComponentModel;
-using Microsoft.VisualBasic;
 
 namespace Common
 {
@@ -46,7 +45,7 @@ namespace Common
 
             while (bufferSize < int.MaxValue)
             {
-                setting = new string(Strings.Chr(0), bufferSize); // buffer    
+                setting = new string('\0', bufferSize); // buffer    
 
                 // result is the number of characters copied to the buffer
                 int result = GetPrivateProfileString(section, key, @default, setting, setting.Length, fileName);
@@ -88,7 +87,7 @@ namespace Common
                 buffer = buffer.Substring(0, buffer.Length - 1);
             }
 
-            string[] subValues = buffer.Split(Strings.Chr(0));
+            string[] subValues = buffer.Split('\0');
 
             if ((subValues.GetUpperBound(0) == 0) && (string.IsNullOrEmpty(subValues[0])))
             {
@@ -107,7 +106,7 @@ namespace Common
                 buffer = buffer.Substring(0, buffer.Length - 1);
             }
 
-            string[] subValues = buffer.Split(Strings.Chr(0));
+            string[] subValues = buffer.Split('\0');
 
             if ((subValues.GetUpperBound(0) == 0) && (string.IsNullOrEmpty(subValues[0])))
             {
@@ -172,7 +171,7 @@ namespace Common
 
             while (bufferSize < int.MaxValue)
             {
-                sectionData = new string(Strings.Chr(0), bufferSize); // init buffer
+                sectionData = new string('\0', bufferSize); // init buffer
                 int result = GetPrivateProfileSection(section, sectionData, sectionData.Length, fileName);
 
                 // -> the supplied buffer is large enough to hold the entire section and its keys.

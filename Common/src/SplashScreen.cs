@@ -173,8 +173,8 @@ namespace Common
                 using Font fontb = new Font("Calibri", fontSize - 1, FontStyle.Bold, GraphicsUnit.Pixel);
 
                 // calculate xpos of strings so that the text is centered on the form
-                float xpos = Convert.ToSingle((ClientSize.Width - e.Graphics.MeasureString(Label1 + " ", font, 400, StringFormat.GenericTypographic).Width -
-                    e.Graphics.MeasureString(Label2, fontb, 400, StringFormat.GenericTypographic).Width) / 2);
+                float xpos = (ClientSize.Width - e.Graphics.MeasureString(Label1 + " ", font, 400, StringFormat.GenericTypographic).Width -
+                    e.Graphics.MeasureString(Label2, fontb, 400, StringFormat.GenericTypographic).Width) / 2;
 
                 using StringFormat format = new StringFormat
                 {

@@ -72,7 +72,7 @@ namespace Common
             }
             else
             {
-                serverName = GetLogOnServerName() + (GetLogOnServerName().ToLower() != GetMyComputerName().ToLower() ? "." + GetMyDomainName() : "").ToString();
+                serverName = GetLogOnServerName() + (GetLogOnServerName().ToLower() != GetMyComputerName().ToLower() ? "." + GetMyDomainName() : "");
             }
 
             if (serverName.ToLower() == GetMyComputerName().ToLower())
@@ -154,7 +154,7 @@ namespace Common
             }
             else
             {
-                serverName = GetLogOnServerName() + (GetLogOnServerName().ToLower() != GetMyComputerName().ToLower() ? "." + GetMyDomainName() : "").ToString();
+                serverName = GetLogOnServerName() + (GetLogOnServerName().ToLower() != GetMyComputerName().ToLower() ? "." + GetMyDomainName() : "");
             }
 
             if (serverName.ToLower() == GetMyComputerName().ToLower())
@@ -248,7 +248,7 @@ namespace Common
                 }
                 else
                 {
-                    serverName = GetLogOnServerName() + (GetLogOnServerName().ToLower() != GetMyComputerName().ToLower() ? "." + GetMyDomainName() : "").ToString();
+                    serverName = GetLogOnServerName() + (GetLogOnServerName().ToLower() != GetMyComputerName().ToLower() ? "." + GetMyDomainName() : "");
                 }
 
                 if (serverName.ToLower() == GetMyComputerName().ToLower())
@@ -319,12 +319,11 @@ namespace Common
         private static string GetMachineNetBiosDomain()
         {
             string result;
-            System.IntPtr pWkstaInfo = new System.IntPtr();
-            int ret = NetWkstaGetInfo(null, 100, out pWkstaInfo);
+            int ret = NetWkstaGetInfo(null, 100, out System.IntPtr pWkstaInfo);
 
             if (ret != 0)
             {
-                result = WinGroupsUsers.GetMyComputerName().ToLower();
+                result = GetMyComputerName().ToLower();
             }
             else
             {

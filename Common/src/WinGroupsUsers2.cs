@@ -354,12 +354,8 @@ namespace Common
                 {
                     string groupPath = (string)result.Properties["memberOf"][propertyCounter];
 
-                    string groupDomainName = null;
-                    if (string.IsNullOrEmpty(groupDomainName))
-                    {
-                        // No domain in the login.... get it from where we found the record
-                        groupDomainName = domainName;
-                    }
+                    // No domain in the login.... get it from where we found the record
+                    string groupDomainName = domainName;
 
                     int eqIndex, commaIndex;
                     eqIndex = groupPath.IndexOf("=", 1);

@@ -17,7 +17,7 @@ namespace Common.Extensions
         {
             // The field is found by the value's ToString name, so the value must match a single
             // declared member.
-            if ((DescriptionAttribute)Attribute.GetCustomAttribute(e.GetType().GetField(e.ToString()), typeof(DescriptionAttribute)) is DescriptionAttribute descriptionAttribute)
+            if (Attribute.GetCustomAttribute(e.GetType().GetField(e.ToString()), typeof(DescriptionAttribute)) is DescriptionAttribute descriptionAttribute)
             {
                 return descriptionAttribute.Description;
             }

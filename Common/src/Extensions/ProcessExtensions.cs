@@ -17,8 +17,6 @@ namespace Common.Extensions
         /// </summary>
         private static readonly Action WaitingAction = () => Thread.Sleep(1000);
 
-        // snippet: use of the "this" keyword
-
         /// <summary>
         /// Supported in .NET 4.5 https://msdn.microsoft.com/en-us/library/system.diagnostics.process.hasexited(v=vs.110).aspx
         /// Otherwise, https://msdn.microsoft.com/en-us/library/system.diagnostics.process.exited(v=vs.110).aspx
@@ -50,7 +48,6 @@ namespace Common.Extensions
                 throw new ArgumentNullException(nameof(name));
             }
 
-            // snippet: use of LINQ (without lambda expression)
             var processes = Process.GetProcessesByName(name);
 
             return processes.Any();
@@ -71,7 +68,7 @@ namespace Common.Extensions
 
             var callback = waitingCallback ?? WaitingAction;
 
-            while (ProcessExtensions.IsRunning(name))
+            while (IsRunning(name))
             {
                 if (timeout > 0)
                 {

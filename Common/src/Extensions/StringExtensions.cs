@@ -41,11 +41,9 @@ namespace Common.Extensions
                 return defaultValue;
             }
 
-            int value = defaultValue;
-
             // TryParse sets value to 0 on failure, so defaultValue is returned explicitly. For
             // example, "12a" gives defaultValue, while " 12 " parses to 12.
-            if (!int.TryParse(stringToConvert, out value))
+            if (!int.TryParse(stringToConvert, out var value))
             {
                 return defaultValue;
             }

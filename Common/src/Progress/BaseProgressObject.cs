@@ -131,7 +131,7 @@ namespace Common.Progress
         {
             if (_children == null)
             {
-                _children = new ConcurrentBag<ProgressElement>(new System.Collections.Generic.List<ProgressElement>(_maxSteps));
+                _children = new ConcurrentBag<ProgressElement>();
             }
 
             // Checked after the bag exists, so IsInProgress looks at the children's progress

@@ -57,7 +57,7 @@ namespace Common.Progress
         /// The class lists IDisposable itself, so a using block binds to this method, which only
         /// calls End.
         /// </summary>
-        public new void Dispose()
+        public void Dispose()
         {
             this.End();
         }
